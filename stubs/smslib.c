@@ -45,7 +45,7 @@ static char *Utf16ToUtf8(const uint16_t *s)
  * *size is set to the size needed and the result is false. */
 static int CopyOut(const char *s, uint16_t *buffer, int *size)
 {
-    const unsigned char *u = (const unsigned char *)(s ? s : "");
+    const unsigned char *u = (const unsigned char *)s;
     uint16_t tmp[strlen((const char *)u) * 2 + 1];
     int n = 0;
     while (*u) {
