@@ -146,7 +146,7 @@ namespace InTextMan
             Type type = this.GetType();
             Assembly thisAssm = type.Assembly;
 
-            // To get a native HBITMAP, first you get a Stream
+            // To get the image, first you get a Stream
             string resourcePath = type.Namespace + ".Resource." + imageName;
             Stream stream = thisAssm.GetManifestResourceStream(resourcePath);
 
@@ -154,8 +154,10 @@ namespace InTextMan
             Bitmap bitmap = new Bitmap(stream);
             stream.Close();
 
-            // then an HBITMAP
-            return Image.FromHbitmap(bitmap.GetHbitmap());
+            // then a copy that holds its own pixels, so the temporary can be released
+            Image image = new Bitmap(bitmap);
+            bitmap.Dispose();
+            return image;
         }
 
         private Contact GetContact(string mobileTelephoneNumber)
