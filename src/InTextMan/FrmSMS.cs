@@ -249,13 +249,11 @@ namespace InTextMan
             {
                 return;
             }
-            Int32 interval = 500;
-            bool enable = true;
             this.m_timer = new Timer();
             this.m_timer.Enabled = false;
-            this.m_timer.Interval = interval;
+            this.m_timer.Interval = 500;
             this.m_timer.Tick += new EventHandler(this.m_timer_Tick);
-            this.m_timer.Enabled = enable;
+            this.m_timer.Enabled = true;
         }
 
         private void m_timer_Tick(object sender, EventArgs e)
